@@ -172,8 +172,7 @@ namespace RRAS.Web.Client.Pages
 
         /// <summary>
         /// The Confirm dialog calls this with true for its Submit button and false for Cancel. The
-        /// success dialog is shown whatever SaveData reports, so it appears even when the request
-        /// fails and a warning alert is shown.
+        /// success dialog is shown only when SaveData reports that the save succeeded.
         /// </summary>
         protected async Task ConfirmSubmissionEventHandler(bool submitConfirmed)
         {
@@ -181,8 +180,10 @@ namespace RRAS.Web.Client.Pages
             {
                 // SaveData is passed false so the "Updated Quarter Report" alert is shown. The
                 // spinner is not shown on this path, unlike a direct save.
-                await SaveData(false);
-                SuccessDialog?.Display("Your Report has been successfully submitted.", "Submission Information", "Go to Dashboard", "Close");
+                if (await SaveData(false))
+                {
+                    SuccessDialog?.Display("Your Report has been successfully submitted.", "Submission Information", "Go to Dashboard", "Close");
+                }
             }
         }
 
@@ -234,7 +235,7 @@ namespace RRAS.Web.Client.Pages
             StateHasChanged();
         }
 
-        private async Task SaveData(bool isAutosave)
+        private async Task<bool> SaveData(bool isAutosave)
         {
             var httpResponse = await HttpClient.AddOrUpdateQuarterReportData(QuarterData);
 
@@ -254,6 +255,7 @@ namespace RRAS.Web.Client.Pages
                 // reason phrase, then a colon, then the raw response body.
                 Alert?.Display($"{httpResponse.ReasonPhrase}: {httpResponse.Content.ReadAsStringAsync().Result}", "warning");
             }
+            return httpResponse.IsSuccessStatusCode;
         }
 
         /// <summary>
@@ -301,13 +303,18 @@ namespace RRAS.Web.Client.Pages
             builder.CloseElement();
             builder.CloseElement();
 
-            builder.OpenComponent<EditForm>(25);
-            builder.AddAttribute(26, "EditContext", EditContext);
-            builder.AddAttribute(27, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(() => OnSubmit(false))));
-            // The context argument is ignored. The form content reads QuarterData and EditContext
-            // directly.
-            builder.AddAttribute(28, "ChildContent", (RenderFragment<EditContext>)(context => BuildFormContent));
-            builder.CloseComponent();
+            // The first render happens while OnInitializedAsync still awaits the data, so the form
+            // waits until EditContext has been built over the loaded QuarterData.
+            if (EditContext != null)
+            {
+                builder.OpenComponent<EditForm>(25);
+                builder.AddAttribute(26, "EditContext", EditContext);
+                builder.AddAttribute(27, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(() => OnSubmit(false))));
+                // The context argument is ignored. The form content reads QuarterData and EditContext
+                // directly.
+                builder.AddAttribute(28, "ChildContent", (RenderFragment<EditContext>)(context => BuildFormContent));
+                builder.CloseComponent();
+            }
         }
 
         private void BuildFormContent(RenderTreeBuilder builder)

@@ -57,6 +57,12 @@ namespace RRAS.Web.Server
             {
                 var query = request.Query;
                 var chosen = store.Users.FirstOrDefault(u => u.Id == query["user"] && u.Status == "Active");
+                // The stand-in keeps no sign-in session, so a silent request (prompt=none) is
+                // answered as a real provider answers one without a session.
+                if (chosen == null && query["prompt"] == "none")
+                {
+                    return Results.Redirect($"{query["redirect_uri"]}?error=login_required&state={Uri.EscapeDataString(query["state"].ToString())}");
+                }
                 if (chosen == null)
                 {
                     var page = new StringBuilder("<!DOCTYPE html><html><head><title>RRAS sign-in</title></head><body><h3>Sign in as</h3><ul>");
