@@ -21,7 +21,7 @@ namespace RRAS.Web.Server
             system.MapGet("GetCounties", (DataStore store) => store.Counties);
             system.MapGet("GetQuarterDefinitionByQuarterNumber/{year}/{quarter:int}", (DataStore store, string year, int quarter) =>
                 store.QuarterDefinitions.FirstOrDefault(d => d.FiscalYear == year && d.Quarter == quarter) is { } definition
-                    ? Results.Ok(definition) : Results.NotFound($"No quarter {quarter} in fiscal year {year}"));
+                    ? Results.Ok(definition) : Results.Text($"No quarter {quarter} in fiscal year {year}", statusCode: StatusCodes.Status404NotFound));
 
             var admin = app.MapGroup("/Admin").RequireAuthorization("Admin");
             admin.MapGet("GetAllContracts/{year}", (DataStore store, string year) => store.Contracts.Where(c => c.FiscalYear == year));
@@ -29,7 +29,7 @@ namespace RRAS.Web.Server
             {
                 if (!store.Years.Any(y => y.Key == year))
                 {
-                    return Results.BadRequest($"Unknown fiscal year {year}");
+                    return Results.Text($"Unknown fiscal year {year}", statusCode: StatusCodes.Status400BadRequest);
                 }
                 store.ActiveYear = year;
                 return Results.Ok();
@@ -65,7 +65,7 @@ namespace RRAS.Web.Server
                     var imported = store.ImportContracts.Where(c => c.FiscalYear == year).ToList();
                     store.Contracts.AddRange(imported);
                     store.ImportContracts.RemoveAll(imported.Contains);
-                    return Results.Ok($"Imported {imported.Count} contracts for {year}");
+                    return Results.Text($"Imported {imported.Count} contracts for {year}");
                 }
             });
 
@@ -98,7 +98,7 @@ namespace RRAS.Web.Server
             {
                 if (!store.Contracts.Any(c => c.ContractId == data.ContractId))
                 {
-                    return Results.BadRequest($"Contract {data.ContractId} does not exist");
+                    return Results.Text($"Contract {data.ContractId} does not exist", statusCode: StatusCodes.Status400BadRequest);
                 }
                 lock (store)
                 {
@@ -130,7 +130,7 @@ namespace RRAS.Web.Server
                     var pending = store.Registrations.FirstOrDefault(r => r.Id == registration.Id);
                     if (pending == null)
                     {
-                        return Results.NotFound($"Registration {registration.Id} not found");
+                        return Results.Text($"Registration {registration.Id} not found", statusCode: StatusCodes.Status404NotFound);
                     }
                     store.Registrations.Remove(pending);
                     store.Users.Add(new StoredUser
@@ -144,13 +144,13 @@ namespace RRAS.Web.Server
             });
             users.MapPost("DenyRegistration", (DataStore store, UserView registration) =>
                 store.Registrations.RemoveAll(r => r.Id == registration.Id) > 0
-                    ? Results.Ok() : Results.NotFound($"Registration {registration.Id} not found"));
+                    ? Results.Ok() : Results.Text($"Registration {registration.Id} not found", statusCode: StatusCodes.Status404NotFound));
             users.MapPut("UpdateUser", (DataStore store, UserView edited) =>
             {
                 var user = store.Users.FirstOrDefault(u => u.Id == edited.Id);
                 if (user == null)
                 {
-                    return Results.NotFound($"User {edited.Id} not found");
+                    return Results.Text($"User {edited.Id} not found", statusCode: StatusCodes.Status404NotFound);
                 }
                 user.FirstName = edited.FirstName;
                 user.LastName = edited.LastName;
@@ -165,7 +165,7 @@ namespace RRAS.Web.Server
                 var user = store.Users.FirstOrDefault(u => u.Id == id);
                 if (user == null)
                 {
-                    return Results.NotFound($"User {id} not found");
+                    return Results.Text($"User {id} not found", statusCode: StatusCodes.Status404NotFound);
                 }
                 user.Status = "Inactive";
                 return Results.Ok();

@@ -36,5 +36,3 @@ SignInEndpoints.Map(app);
 ApiEndpoints.Map(app);
 app.MapFallbackToFile("index.html");
 app.Run();
-
-public partial class Program { }
