@@ -14,7 +14,7 @@ namespace RRAS.Web.Client.Tests
             await SignIn("admin-1", "User.Admin");
             var cut = Render<AdminPanel>();
             await cut.InvokeAsync(() => State.WorkingYear = "2025-26");
-            cut.WaitForElement("h5 button").Click();
+            await Click(cut, "h5 button");
             cut.WaitForAssertion(() => Assert.Equal("2025-26", State.ActiveYear));
             Assert.Equal("2025-26", await Client.GetActiveFiscalYear());
             Assert.Empty(cut.FindAll("h5 button"));
@@ -26,7 +26,7 @@ namespace RRAS.Web.Client.Tests
             await SignIn("admin-1", "User.Admin");
             var cut = Render<AdminPanel>();
             await cut.InvokeAsync(() => State.WorkingYear = "1999-00");
-            cut.WaitForElement("h5 button").Click();
+            await Click(cut, "h5 button");
             cut.WaitForAssertion(() => Assert.Equal("2026-27", State.WorkingYear));
             Assert.Equal("2026-27", await Client.GetActiveFiscalYear());
         }
@@ -53,7 +53,7 @@ namespace RRAS.Web.Client.Tests
             Assert.Equal(new[] { "CRRP-6001", "Bay Area Child Care Resources", "In Progress", "Not Started", "Not Started", "Not Started" },
                 cut.FindAll("tbody tr")[0].QuerySelectorAll("td").Select(td => td.TextContent));
             Assert.Contains("Submitted", cut.FindAll("tbody tr")[1].TextContent);
-            cut.Find("button").Click();
+            await Click(cut, "button");
             cut.WaitForAssertion(() => Assert.Single(JSInterop.Invocations["saveAsFile"]));
             var rows = new MemoryStream(SavedFile()).Query(useHeaderRow: true).Cast<IDictionary<string, object>>().ToList();
             Assert.Equal("Submitted", rows[1]["Quarter1Status"]);
@@ -76,7 +76,7 @@ namespace RRAS.Web.Client.Tests
             await SignIn("admin-1", "User.Admin");
             var cut = Render<ImportContracts>();
             cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count));
-            cut.Find("button.btn-primary").Click();
+            await Click(cut, "button.btn-primary");
             cut.WaitForAssertion(() => Assert.Contains("Imported 2 contracts", cut.Find(".alert-success").TextContent));
             cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("tbody tr")));
             var contracts = await Client.GetAllContracts("2026-27");

@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,12 +22,9 @@ namespace RRAS.Web.Client.Tests
             State.ContractChanged(new ContractView { ContractId = contractId, ContractNumber = "CRRP-6001", AgencyName = "Bay Area Child Care Resources" });
             var cut = Render<ContractSubReportingQuarter>();
             cut.WaitForElement("#FullTime");
+            // Lets the renders that end the load finish before the test acts on the form.
+            await cut.InvokeAsync(() => { });
             return cut;
-        }
-
-        private IElement ModalButton(IRenderedComponent<ContractSubReportingQuarter> cut, string text)
-        {
-            return cut.WaitForElements(".modal-footer button").Single(b => b.TextContent == text);
         }
 
         [Fact]
@@ -60,12 +56,12 @@ namespace RRAS.Web.Client.Tests
             cut.Find("div.cursor-pointer").Click();
             Assert.Equal("Save and Submit", cut.Find("button[type=submit]").TextContent);
             cut.Find("form").Submit();
-            ModalButton(cut, "Submit");
+            cut.WaitForAssertion(() => Assert.Contains("You are about to submit your quarterly RRAS report.", cut.Markup));
             Assert.Equal("N", (await Client.GetContractQuarterReportData(1, 1)).CertifiedYN);
-            ModalButton(cut, "Submit").Click();
+            await Click(cut, ".modal-footer button", "Submit");
             cut.WaitForAssertion(() => Assert.Contains("Your Report has been successfully submitted.", cut.Markup));
             Assert.Equal("Y", (await Client.GetContractQuarterReportData(1, 1)).CertifiedYN);
-            ModalButton(cut, "Go to Dashboard").Click();
+            await Click(cut, ".modal-footer button", "Go to Dashboard");
             Assert.Equal("http://localhost/index", Services.GetRequiredService<NavigationManager>().Uri);
         }
 
@@ -75,7 +71,7 @@ namespace RRAS.Web.Client.Tests
             var cut = await Open("contractor-1", "User.Contractor", windowOpen: true, contractId: 99);
             cut.Find("div.cursor-pointer").Click();
             cut.Find("form").Submit();
-            ModalButton(cut, "Submit").Click();
+            await Click(cut, ".modal-footer button", "Submit");
             cut.WaitForAssertion(() => Assert.Contains("Contract 99 does not exist", cut.Find(".alert-warning").TextContent));
             Assert.DoesNotContain("successfully submitted", cut.Markup);
         }
@@ -113,7 +109,7 @@ namespace RRAS.Web.Client.Tests
             var cut = Render<ContractSubAllQuarterReport>();
             cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("tbody tr")));
             Assert.Equal(new[] { "100", "90", "", "", "190" }, AdminTests.Cells(cut, "A1."));
-            cut.Find("button").Click();
+            await Click(cut, "button");
             cut.WaitForAssertion(() => Assert.Single(JSInterop.Invocations["saveAsFile"]));
             Assert.Equal("Bay Area Child Care Resources_Report.xlsx", JSInterop.Invocations["saveAsFile"].Single().Arguments[0]);
         }

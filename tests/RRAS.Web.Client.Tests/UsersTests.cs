@@ -20,10 +20,10 @@ namespace RRAS.Web.Client.Tests
         public async Task EditedUserIsStoredAndShown()
         {
             var cut = await Open();
-            cut.Find("[aria-label='Edit User for Casey Baker']").Click();
+            await Click(cut, "[aria-label='Edit User for Casey Baker']");
             cut.WaitForElement("#editVendor", TimeSpan.FromSeconds(5)).Change("V2002");
             cut.Find("#editTitle").Change("Lead Manager");
-            cut.FindAll(".modal-footer button").Single(b => b.TextContent == "Save").Click();
+            await Click(cut, ".modal-footer button", "Save");
             cut.WaitForAssertion(() => Assert.Contains("Lead Manager", cut.FindAll("tbody tr")[1].TextContent));
             Assert.Equal("User successfully updated", cut.Find(".alert-success").TextContent.Trim());
             Assert.Contains("V2002", cut.FindAll("tbody tr")[1].TextContent);
@@ -34,7 +34,7 @@ namespace RRAS.Web.Client.Tests
         public async Task DeactivatedUserTurnsInactiveAndCannotSignIn()
         {
             var cut = await Open();
-            cut.Find("[aria-label='Delete User for Jordan Valdez']").Click();
+            await Click(cut, "[aria-label='Delete User for Jordan Valdez']");
             cut.WaitForAssertion(() => Assert.Equal("table-active", cut.FindAll("tbody tr")[2].ClassName));
             Assert.Contains("Inactive", cut.FindAll("tbody tr")[2].TextContent);
             Assert.Null(await SignedInHttpClient("contractor-2"));
@@ -45,7 +45,7 @@ namespace RRAS.Web.Client.Tests
         {
             var cut = await Open();
             Store.Users.RemoveAll(u => u.Id == "contractor-2");
-            cut.Find("[aria-label='Delete User for Jordan Valdez']").Click();
+            await Click(cut, "[aria-label='Delete User for Jordan Valdez']");
             cut.WaitForAssertion(() => Assert.Contains("Not Found: User contractor-2 not found", cut.Find(".alert-warning").TextContent));
         }
 
