@@ -38,7 +38,7 @@ namespace RRAS.Web.Server
 
         public static DataStore Load(string path)
         {
-            return JsonSerializer.Deserialize<DataStore>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web));
+            return JsonSerializer.Deserialize<DataStore>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web) { ReadCommentHandling = JsonCommentHandling.Skip });
         }
     }
 }

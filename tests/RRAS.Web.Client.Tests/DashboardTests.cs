@@ -43,7 +43,7 @@ namespace RRAS.Web.Client.Tests
             Assert.Contains("Download Data Report", cut.Markup);
             Assert.Contains("Reporting Quarter", cut.Markup);
 
-            var contractor = new ContractorDashboard();
+            using var contractor = new ContractorDashboard();
             await contractor.SignInAsContractor();
             var contractorView = contractor.Render<Pages.Index>();
             Assert.Contains("Reporting Quarter", contractorView.Markup);
