@@ -75,11 +75,10 @@ namespace RRAS.Web.Server
                 var vendor = store.Users.First(u => u.Id == principal.FindFirstValue("sub")).VendorNumber;
                 return store.Contracts.Where(c => c.FiscalYear == year && c.VendorNumber == vendor);
             });
-            contractor.MapGet("GetContractAllQuartersReport/{id:int}", (DataStore store, int id) =>
-                AllQuarters(store.Reports.Where(r => r.ContractId == id).ToList()));
+            contractor.MapGet("GetContractAllQuartersReport/{id:int}", (DataStore store, int id) => ContractReport(store, id));
             contractor.MapGet("DownloadContractAllQuartersReport/{id:int}", (DataStore store, int id) =>
             {
-                var report = AllQuarters(store.Reports.Where(r => r.ContractId == id).ToList());
+                var report = ContractReport(store, id);
                 return Xlsx(CountProperties.Select(p => new Dictionary<string, object>
                 {
                     ["Field"] = p.Name,
@@ -170,6 +169,11 @@ namespace RRAS.Web.Server
                 user.Status = "Inactive";
                 return Results.Ok();
             });
+        }
+
+        private static AllQuarterReport ContractReport(DataStore store, int id)
+        {
+            return AllQuarters(store.Reports.Where(r => r.ContractId == id).ToList());
         }
 
         private static QuarterReportData QuarterData(DataStore store, int id, int quarter)

@@ -82,11 +82,5 @@ namespace RRAS.Web.Client.Tests
             var contracts = await Client.GetAllContracts("2026-27");
             Assert.Contains(contracts, c => c.ContractNumber == "CRRP-6003");
         }
-
-        public static string[] Cells<T>(IRenderedComponent<T> cut, string label) where T : Microsoft.AspNetCore.Components.IComponent
-        {
-            return cut.FindAll("tbody tr").Single(r => r.QuerySelector("th").TextContent.StartsWith(label))
-                .QuerySelectorAll("td").Select(td => td.TextContent).ToArray();
-        }
     }
 }

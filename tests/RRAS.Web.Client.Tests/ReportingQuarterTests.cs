@@ -108,7 +108,7 @@ namespace RRAS.Web.Client.Tests
             State.ContractChanged(new ContractView { ContractId = 3, ContractNumber = "CRRP-5001", AgencyName = "Bay Area Child Care Resources" });
             var cut = Render<ContractSubAllQuarterReport>();
             cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("tbody tr")));
-            Assert.Equal(new[] { "100", "90", "", "", "190" }, AdminTests.Cells(cut, "A1."));
+            Assert.Equal(new[] { "100", "90", "", "", "190" }, Cells(cut, "A1."));
             await Click(cut, "button");
             cut.WaitForAssertion(() => Assert.Single(JSInterop.Invocations["saveAsFile"]));
             Assert.Equal("Bay Area Child Care Resources_Report.xlsx", JSInterop.Invocations["saveAsFile"].Single().Arguments[0]);
