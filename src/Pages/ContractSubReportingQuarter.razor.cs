@@ -254,6 +254,8 @@ namespace RRAS.Web.Client.Pages
                 // Blocks on .Result inside an async method instead of awaiting. The message is the
                 // reason phrase, then a colon, then the raw response body.
                 Alert?.Display($"{httpResponse.ReasonPhrase}: {httpResponse.Content.ReadAsStringAsync().Result}", "warning");
+                SaveMessageTxt = "Quarter Report was not updated.";
+                SaveMessageClass = "text-danger";
             }
             return httpResponse.IsSuccessStatusCode;
         }

@@ -111,9 +111,8 @@ namespace RRAS.Web.Client.Services
 
         public async Task RegisterUser(UserView userInfo)
         {
-            // The response is discarded, so a failed registration is not reported to the caller of
-            // this method.
-            await _http.PostAsJsonAsync("Users/RegisterUser", userInfo);
+            // A refused registration throws, so the caller does not take it for a success.
+            (await _http.PostAsJsonAsync("Users/RegisterUser", userInfo)).EnsureSuccessStatusCode();
             
 
         }

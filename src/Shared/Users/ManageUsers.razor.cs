@@ -73,7 +73,7 @@ namespace RRAS.Web.Client.Shared.Users
                 // reloaded afterwards.
                 this.Alert?.Display(response.ReasonPhrase + ": " + response.Content.ReadAsStringAsync().Result, "warning");
             }
-            UpdateUsers();
+            await UpdateUsers();
         }
 
         private async void OnSubmit()
@@ -91,7 +91,7 @@ namespace RRAS.Web.Client.Shared.Users
                 this.Alert?.Display(response.ReasonPhrase + ": " + response.Content.ReadAsStringAsync().Result, "warning");
             }
             // Reloads from the server so the table shows what was stored, not the edited copy.
-            UpdateUsers();
+            await UpdateUsers();
         }
 
         private void OnClose()
