@@ -25,7 +25,7 @@ namespace RRAS.Web.Client.Pages
         [Inject] private SystemState SystemState { get; set; }
         [Inject] private IAuthorizationService AuthorizationService { get; set; }
         [Inject] private NavigationManager NavigationManager { get; set; }
-        [CascadingParameter, Inject] private IJSRuntime JSRuntime { get; set; }
+        [Inject] private IJSRuntime JSRuntime { get; set; }
         [CascadingParameter] private Task<AuthenticationState> AuthenticationState { get; set; }
         private QuarterReportData QuarterData { get; set; }
         private EditContext EditContext { get; set; }
@@ -287,12 +287,12 @@ namespace RRAS.Web.Client.Pages
             builder.CloseElement();
 
             builder.OpenComponent<Confirm>(13);
-            builder.AddAttribute(14, "ConfirmationChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(ConfirmSubmissionEventHandler)));
+            builder.AddAttribute(14, "ConfirmationChanged", EventCallback.Factory.Create<bool>(this, ConfirmSubmissionEventHandler));
             builder.AddComponentReferenceCapture(15, value => Confirm = (Confirm)value);
             builder.CloseComponent();
 
             builder.OpenComponent<Confirm>(16);
-            builder.AddAttribute(17, "ConfirmationChanged", EventCallback.Factory.Create<bool>(this, new Func<bool, Task>(SuccessDialogEventHandler)));
+            builder.AddAttribute(17, "ConfirmationChanged", EventCallback.Factory.Create<bool>(this, SuccessDialogEventHandler));
             builder.AddComponentReferenceCapture(18, value => SuccessDialog = (Confirm)value);
             builder.CloseComponent();
 
@@ -311,7 +311,7 @@ namespace RRAS.Web.Client.Pages
             {
                 builder.OpenComponent<EditForm>(25);
                 builder.AddAttribute(26, "EditContext", EditContext);
-                builder.AddAttribute(27, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(() => OnSubmit(false))));
+                builder.AddAttribute(27, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, () => OnSubmit(false)));
                 // The context argument is ignored. The form content reads QuarterData and EditContext
                 // directly.
                 builder.AddAttribute(28, "ChildContent", (RenderFragment<EditContext>)(context => BuildFormContent));
@@ -539,7 +539,7 @@ namespace RRAS.Web.Client.Pages
         /// </summary>
         private EventCallback<FocusEventArgs> CreateAutosaveCallback()
         {
-            return EventCallback.Factory.Create<FocusEventArgs>(this, new Func<Task>(() => OnSubmit(true)));
+            return EventCallback.Factory.Create<FocusEventArgs>(this, () => OnSubmit(true));
         }
 
         private static void AddInfoColumn(RenderTreeBuilder builder, int sequence, string caption, object value)
