@@ -54,12 +54,12 @@ namespace RRAS.Web.Client.Pages
 
                 if (httpResponse.IsSuccessStatusCode)
                 {
-                    var stream = await httpResponse.Content.ReadAsByteArrayAsync();
+                    var fileData = await httpResponse.Content.ReadAsByteArrayAsync();
                     string fileName = $"{SystemState.AgencyName}_{SystemState.Quarter}_Report.xlsx";
                     // The bytes are passed to the saveAsFile JavaScript function as Base64 text,
                     // because the JS interop call carries text, not raw bytes. The file name uses
                     // the agency name as stored, with no character filtering.
-                    await JSRuntime.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(stream));
+                    await JSRuntime.InvokeAsync<object>("saveAsFile", fileName, Convert.ToBase64String(fileData));
                 }
             }
         }

@@ -104,7 +104,7 @@ namespace RRAS.Web.Client.Services
             return await _http.GetFromJsonAsync<List<UserView>>($"Users");
         }
 
-        public async Task<List<UserView>> Getuser(string id)
+        public async Task<List<UserView>> GetUser(string id)
         {
             return await _http.GetFromJsonAsync<List<UserView>>($"Users/{id}");
         }

@@ -65,7 +65,7 @@ namespace RRAS.Web.Client.Tests
             var riley = Assert.Single(users, u => u.FirstName == "Riley");
             Assert.Equal("Active", riley.Status);
             Assert.DoesNotContain(users, u => u.FirstName == "Sam");
-            Assert.Equal("Riley", Assert.Single(await Client.Getuser(riley.Id)).FirstName);
+            Assert.Equal("Riley", Assert.Single(await Client.GetUser(riley.Id)).FirstName);
             Assert.NotNull(await SignedInHttpClient(riley.Id));
         }
     }

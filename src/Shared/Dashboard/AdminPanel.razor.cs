@@ -52,11 +52,11 @@ namespace RRAS.Web.Client.Shared.Dashboard
                 var response = await HttpClient.DownloadDataReport();
                 if (response.IsSuccessStatusCode)
                 {
-                    var theBytes = await response.Content.ReadAsByteArrayAsync();
+                    var fileData = await response.Content.ReadAsByteArrayAsync();
                     var filename = "DataReport.xlsx";
                     // The page script saveAsFile receives the file as a base64 string, because the
                     // spreadsheet bytes cannot be passed to it directly.
-                    await JSRuntime.InvokeAsync<object>("saveAsFile", filename, Convert.ToBase64String(theBytes));
+                    await JSRuntime.InvokeAsync<object>("saveAsFile", filename, Convert.ToBase64String(fileData));
                 }
             }
         }
